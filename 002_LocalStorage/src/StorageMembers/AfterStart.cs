@@ -1,0 +1,16 @@
+using LocalStorage.StorageMembers.BaseMember;
+
+namespace LocalStorage.StorageMembers
+{
+	/// <summary>
+	/// Has no members of its own; values live in inherited Properties.
+	/// </summary>
+	public class AfterStart: BaseStorageMember
+	{
+        #region .ctor
+		public AfterStart() // це для збереження валідності xml сховища 
+		{
+		}
+        #endregion
+	}
+}
