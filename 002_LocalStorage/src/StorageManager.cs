@@ -17,9 +17,10 @@ namespace LocalStorage
 	{
 		/// <summary>
 		/// Root of the system drive plus a fixed folder, e.g. "C:\Windows\system32" gives
-		/// "C:\Dispatcher\LocalStorage\".
+		/// "C:\Dispatcher\LocalStorage\". Where there is no system directory, the root is the
+		/// file-system root.
 		/// </summary>
-		public static readonly string StoragePath = Path.Combine(Path.GetPathRoot(Environment.SystemDirectory), @"Dispatcher\LocalStorage\");
+		public static readonly string StoragePath = Path.Combine(Path.GetPathRoot(Environment.SystemDirectory + Path.DirectorySeparatorChar), @"Dispatcher\LocalStorage\");
 		const string StorageName = "garvifen_storage.xml";
 
 		private static readonly ILog Logger = LogManager.GetLogger(typeof(StorageManager));

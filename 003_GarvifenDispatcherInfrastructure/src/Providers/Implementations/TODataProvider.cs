@@ -81,7 +81,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers.Implementations
             {
                 try
                 {
-                    if (_lastToDateUpdated == value) return;
+                    if (LastToDateUpdated == value) return;
 
                     _lastToDateUpdated = value;
                     SaveValue("LastToDateUpdated", _lastToDateUpdated);

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Garvifen.BusinessObjects.KioskApi.Contracts.Responses.Update
+{
+    public class ActualSoftVersionsListResponse
+    {
+        public List<string> SoftVersions { get; set; }
+    }
+}
