@@ -92,6 +92,14 @@ namespace Tests
             Assert.Equal(date, _preloaded);
             Assert.Equal(date, _loaded);
             Assert.Equal(date, StoredDate());
+
+            DependencyManager.Register<IConnectionManager>(_server);
+            _server.LastTODate = DateTime.MinValue;
+            var withoutPreload = new TODataProvider();
+            withoutPreload.ForceUpdate();
+            withoutPreload.LoadLastToDate(null, loaded => _loaded = loaded);
+            Assert.Null(_loaded);
+            Assert.Null(StoredDate());
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers.Implementations
                 try
                 {
                     // An unchanged value skips the storage write.
-                    if (_lastToDate == value) return;
+                    if (LastToDate == value) return;
 
                     _lastToDate = value;
                     SaveValue("LastToDate", _lastToDate);
