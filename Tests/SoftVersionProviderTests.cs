@@ -47,6 +47,8 @@ namespace Tests
             Assert.True(isActual);
 
             TestHost.WatchdogVersion = "2.5.0.0";
+            // Under Mono a request that comes while the stand-in replaces its one pipe instance is reset.
+            Thread.Sleep(100);
             Assert.Equal("2.5.0.0 (online)", provider.GetWatchdogVersionToShow(out isActual));
             Assert.True(isActual);
 
@@ -58,6 +60,8 @@ namespace Tests
 
             Assert.Equal("2.5.0.0 (online) НЕ АКТУАЛЬНА ВЕРСІЯ!", provider.GetWatchdogVersionToShow(out isActual));
             Assert.False(isActual);
+            TestHost.WatchdogVersion = null;
+            Assert.Equal("1.2.0.0", provider.GetWatchdogVersion());
             Registry.CurrentUser.DeleteSubKeyTree(InstallKey);
         }
     }

@@ -27,6 +27,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
         private static string _watchdogVersion;
         private static string _watchdogVersionToShow;
         private static DateTime _watchdogVersionExpiredAt;
+        private static DateTime _watchdogVersionToShowExpiredAt;
 
         /// <summary>
         /// Starts at DateTime.MinValue, so the first check after startup reloads the list.
@@ -94,9 +95,8 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
         /// </summary>
         public string GetWatchdogVersionToShow(out bool isActual)
         {
-            // Uses the same expiry as GetWatchdogVersion, so a refresh by either method also
-            // delays the other one's refresh.
-            if (_watchdogVersionExpiredAt <= DateTime.Now)
+            // Has its own expiry, so a refresh by GetWatchdogVersion doesn't leave this string unfilled.
+            if (_watchdogVersionToShowExpiredAt <= DateTime.Now)
             {
                 var postfix = string.Empty;
 
@@ -120,7 +120,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
                     return "Не інстальовано";
                 }
 
-                _watchdogVersionExpiredAt = DateTime.Now.AddMinutes(CacheTimeoutInMin);
+                _watchdogVersionToShowExpiredAt = DateTime.Now.AddMinutes(CacheTimeoutInMin);
                 // _isActual is kept so calls within the cache window report the same flag.
                 isActual = _isActual = CheckWatchdogVersoinIsActual(version);
 
@@ -171,11 +171,11 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
             finally
             {
                 // Runs even when parsing throws. When the list is stale, a background reload
-                // starts and the version cache is expired, so the next call checks again.
+                // starts and the shown version's cache is expired, so the next call checks again.
                 if (_atualVersionsExpiredAt <= DateTime.Now)
                 {
                     LoadActualVersions();
-                    _watchdogVersionExpiredAt = DateTime.Now;
+                    _watchdogVersionToShowExpiredAt = DateTime.Now;
                 }
             }
 
