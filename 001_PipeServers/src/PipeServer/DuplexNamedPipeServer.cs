@@ -20,6 +20,7 @@ namespace PipeServers.PipeServer
         /// Volatile so accept loops on pool threads see Stop without a lock.
         /// </summary>
         private volatile bool _isRunning;
+        private readonly CancellationTokenSource _disposed = new CancellationTokenSource();
 
         public delegate TResponse RequestHandler(TRequest request);
 
@@ -78,11 +79,14 @@ namespace PipeServers.PipeServer
                         PipeDirection.InOut,
                         NamedPipeServerStream.MaxAllowedServerInstances,
                         PipeTransmissionMode.Byte,
-                        PipeOptions.None))
+                        PipeOptions.Asynchronous))
                     {
                         try
                         {
-                            server.WaitForConnection();
+                            // Dispose closes a waiting instance to end its wait. PipeOptions.Asynchronous
+                            // lets the close take effect during the wait.
+                            using (_disposed.Token.Register(server.Dispose))
+                                server.WaitForConnection();
 
                             HandleConnection(server);
                         }
@@ -197,8 +201,9 @@ namespace PipeServers.PipeServer
 
         public void Dispose()
         {
-            // Only clears the running flag, since pipe instances belong to the loops.
+            // Also closes the instances that wait for a client, so their loops end.
             Stop();
+            _disposed.Cancel();
         }
     }
 }
