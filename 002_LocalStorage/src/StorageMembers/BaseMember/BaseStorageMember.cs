@@ -15,8 +15,8 @@ namespace LocalStorage.StorageMembers.BaseMember
         #region local fields
         private SerializableDictionary<string, object> _properties = new SerializableDictionary<string, object>();
         /// <summary>
-        /// Static, so writes on all sections and all instances share this one lock. Reads and the
-        /// Properties setter do not take it.
+        /// Static, so reads and writes on all sections and all instances share this one lock. The
+        /// Properties setter does not take it.
         /// </summary>
         private static object _locker = new object();
         #endregion
@@ -43,7 +43,7 @@ namespace LocalStorage.StorageMembers.BaseMember
         public T GetValue<T>(string key) where T : class
         {
             // Only for reference types; Value<T> covers value types as Nullable.
-            return Properties.ValueFor<T>(key);
+            lock (_locker) return Properties.ValueFor<T>(key);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace LocalStorage.StorageMembers.BaseMember
         /// </summary>
         public bool ValueFor<T>(string key, out T value) where T : class
         {
-            return Properties.ValueFor(key, out value);
+            lock (_locker) return Properties.ValueFor(key, out value);
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace LocalStorage.StorageMembers.BaseMember
         /// <param name="key"></param>
         public Nullable<T> Value<T>(string key) where T : struct 
         {
-            return Properties.Value<T>(key);
+            lock (_locker) return Properties.Value<T>(key);
         }
 
         /// <summary>
