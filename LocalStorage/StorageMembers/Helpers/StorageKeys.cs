@@ -1,4 +1,4 @@
-namespace LocalStorage.StorageMembers.Hrlpers
+namespace LocalStorage.StorageMembers.Helpers
 {
 	/// <summary>
 	/// Keys for AfterStart Properties. Changing a string leaves values already saved under the old
