@@ -32,7 +32,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
         /// <summary>
         /// Starts at DateTime.MinValue, so the first check after startup reloads the list.
         /// </summary>
-        private static DateTime _atualVersionsExpiredAt;
+        private static DateTime _actualVersionsExpiredAt;
 
         private static object _watchdogActualVersionsLocker = new object();
         private static bool _isActual = true;
@@ -122,7 +122,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
 
                 _watchdogVersionToShowExpiredAt = DateTime.Now.AddMinutes(CacheTimeoutInMin);
                 // _isActual is kept so calls within the cache window report the same flag.
-                isActual = _isActual = CheckWatchdogVersoinIsActual(version);
+                isActual = _isActual = CheckWatchdogVersionIsActual(version);
 
                 _watchdogVersionToShow = version + postfix;
                 if (!isActual)
@@ -146,7 +146,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
             _isInitialized = false;
         }
 
-        private bool CheckWatchdogVersoinIsActual(string version)
+        private bool CheckWatchdogVersionIsActual(string version)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
             {
                 // Runs even when parsing throws. When the list is stale, a background reload
                 // starts and the shown version's cache is expired, so the next call checks again.
-                if (_atualVersionsExpiredAt <= DateTime.Now)
+                if (_actualVersionsExpiredAt <= DateTime.Now)
                 {
                     LoadActualVersions();
                     _watchdogVersionToShowExpiredAt = DateTime.Now;
@@ -218,7 +218,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers
                             }
                             // Expiry moves only when the server returned versions. An empty reply
                             // leaves it due, so the next check tries again.
-                            _atualVersionsExpiredAt = DateTime.Now.AddHours(CacheActualVersionTimeoutInHours);
+                            _actualVersionsExpiredAt = DateTime.Now.AddHours(CacheActualVersionTimeoutInHours);
                         }
                     }
                 }

@@ -132,7 +132,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers.Implementations
                 // Lets the caller show the stored date while the server request runs.
                 preloadAction?.Invoke(LastToDate);
 
-                var info = GetKioskToInfoFormServer();
+                var info = GetKioskToInfoFromServer();
                 // A null reply leaves the date and the update time as they were, so the next call
                 // asks the server again.
                 if (info != null)
@@ -163,7 +163,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers.Implementations
         /// Получить данные о последнем проведенном ТО
         /// </summary>
         /// <returns></returns>
-        protected Garvifen.BusinessObjects.KioskApi.Contracts.Responses.Update.KioskToInfo GetKioskToInfoFormServer()
+        protected Garvifen.BusinessObjects.KioskApi.Contracts.Responses.Update.KioskToInfo GetKioskToInfoFromServer()
         {
             try
             {
