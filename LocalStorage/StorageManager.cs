@@ -226,8 +226,7 @@ namespace LocalStorage
             List<StorageMigrateDataItem> result = new List<StorageMigrateDataItem>();
             if (element.HasElements)
             {
-                IEnumerable<XElement> elements = element.Elements();
-                result.AddRange(elements.Select(o => new StorageMigrateDataItem(o, element.Name.LocalName)).ToList());
+                result.AddRange(element.Elements().Select(o => new StorageMigrateDataItem(o, element.Name.LocalName)));
                 foreach (var e in element.Elements())
                 {
                     result.AddRange(GetElements(e));

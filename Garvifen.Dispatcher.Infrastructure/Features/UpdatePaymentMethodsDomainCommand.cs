@@ -42,7 +42,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Features
 
                 if (result.Error)
                 {   //Обработка ошибок
-                    Logger.Error($"{result.ErrorInfo.StatusCode.ToString()} {result.ErrorInfo.RawResponse}");
+                    Logger.Error($"{result.ErrorInfo.StatusCode} {result.ErrorInfo.RawResponse}");
                     return new DomainCommandResult<int>(false, 0, result.ErrorInfo.Message);
                 }
         

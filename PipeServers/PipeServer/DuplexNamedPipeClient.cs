@@ -42,8 +42,7 @@ namespace PipeServers.PipeServer
                     // Throws TimeoutException if no server instance accepts within the timeout.
                     client.Connect(_connectTimeoutMs);
                     WriteMessage(client, request, _reqSer);
-                    var response = ReadMessage<TResponse>(client, _respSer);
-                    return response;
+                    return ReadMessage<TResponse>(client, _respSer);
                 }
             }
             catch (TimeoutException te)

@@ -170,8 +170,7 @@ namespace Garvifen.Dispatcher.Infrastructure.Providers.Implementations
                 using (var service = ConnectionManager.UpdatesService)
                 {
                     Logger.Info("Завантаження інформації про останнє ТО...");
-                    var info = service.GetKioskToInfoZip();
-                    return info;
+                    return service.GetKioskToInfoZip();
                 }
             }
             catch (Exception exc)
